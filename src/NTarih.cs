@@ -168,6 +168,7 @@ namespace DepoSevk
             btKapat.TabIndex = 3;
             btKapat.Text = "Kapat";
             btKapat.UseVisualStyleBackColor = false;
+            btKapat.Click += new EventHandler(btKapat_Click);
             AutoScaleDimensions = new SizeF(18F, 39F);
             AutoScaleMode = AutoScaleMode.Font;
             BackColor = Color.FromArgb(64, 64, 64);
