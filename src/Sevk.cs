@@ -90,7 +90,7 @@ WHERE STOK_BARKOD.BARKOD='{barkodStr.Replace("'", "''")}'";
             {
                 DataRow r = tbSevk.NewRow();
                 r["BARKOD"] = barkodStr;
-                r["MIKTAR"] = 0;
+                r["MIKTAR"] = carpan;
                 r["BIRIM"] = dtBarkod.Rows[0]["BIRIM"];
                 r["AD"] = dtBarkod.Rows[0]["AD"];
                 r["STOK"] = dtBarkod.Rows[0]["STOK"];
@@ -378,7 +378,13 @@ WHERE B.BARKOD IN ('{string.Join("','", barkodlar)}');
             File.WriteAllText("TCommandText.txt",string.Join("\r\n", sqlKomutlari));
 
             if (Program.DL.ExeCute(sqlKomutlari, Program.DBI))
-            {                
+            {
+                foreach (seqRec rec in seqList)
+                {
+                    Program.DL.ExeCute(rec.GetInsert(), Program.DBI);
+                }
+
+                lastRecId = fisId;
                 return true;
             }
 
