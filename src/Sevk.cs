@@ -242,6 +242,7 @@ WHERE STOK.KOD='{stokId.Replace("'", "''")}'";
 
             List<string> sqlKomutlari = new List<string>();
             long fisId = 0;
+            seqList.Clear();
 
             if (gunlukKaydet)
             {

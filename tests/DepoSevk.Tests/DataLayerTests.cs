@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.Data;
+using Xunit;
+using static DepoSevk.Tests.SunucuFixture;
+
+namespace DepoSevk.Tests
+{
+    [Collection("Sunucu")]
+    public class DataLayerTests
+    {
+        [Fact]
+        public void Komut_listesi_hepsi_ya_da_hicbiri_yazilir()
+        {
+            string ekle = "INSERT INTO STOK_BIRIM (ID,AD) VALUES (9001,'DENEME')";
+            Assert.False(Program.DL.ExeCute(new List<string>() { ekle, "INSERT INTO OLMAYAN_TABLO (ID) VALUES (1)" }, Program.DBI));
+            Assert.Equal(0, Sayi("SELECT COUNT(*) FROM STOK_BIRIM WHERE ID=9001"));
+            Assert.True(Program.DL.ExeCute(new List<string>() { ekle }, Program.DBI));
+            Assert.Equal(1, Sayi("SELECT COUNT(*) FROM STOK_BIRIM WHERE ID=9001"));
+        }
+
+        [Fact]
+        public void Satir_yoksa_ya_da_sorgu_hataliysa_varsayilan_doner()
+        {
+            Assert.Equal(-7, Program.DL.GetInt64("SELECT ID FROM LOKASYON WHERE ID=-99", -7, Program.DBI));
+            Assert.Equal(-7, Program.DL.GetInt64("SELECT ID FROM OLMAYAN_TABLO", -7, Program.DBI));
+            Assert.Equal("yok", Program.DL.GetString("SELECT AD FROM LOKASYON WHERE ID=-99", "yok", Program.DBI));
+        }
+
+        [Fact]
+        public void TableFill_ayni_nesneyi_yeniden_doldurur()
+        {
+            DataTable tb = Basic.tbLokasyon;
+            int satir = tb.Rows.Count;
+            Program.DL.TableFill(ref tb, "SELECT * FROM LOKASYON", Program.DBI);
+            Assert.Same(Basic.tbLokasyon, tb);
+            Assert.Equal(satir, tb.Rows.Count);
+        }
+    }
+}
