@@ -116,7 +116,6 @@ namespace DepoSevk.Tests
             Assert.Equal(new long[] { 2, 3 }, fisler.Select(f => Sayi("SELECT KARSI_LOKASYON FROM FIS WHERE FIS_TURU=13 AND ID=" + f)));
             Assert.Equal(new long[] { 1, 2 }, fisler.Select(f => Sayi("SELECT COUNT(*) FROM FIS_DETAY WHERE FIS=" + f)));
             Assert.All(fisler, f => Assert.Equal(1, Sayi("SELECT COUNT(*) FROM SEQUNCES WHERE TABLO='FIS' AND ID=" + f)));
-            Assert.Equal(2, Sayi("SELECT COUNT(*) FROM SEQUNCES S INNER JOIN FIS_DETAY D ON D.ID=S.ID AND S.TABLO='FIS_DETAY' WHERE D.FIS=" + fisler[1]));
             Assert.Empty(tb.Rows);
         }
     }

@@ -36,7 +36,7 @@ namespace DepoSevk.Tests
             for (int i = 0; ; i++)
             {
                 try { using (new TcpClient("127.0.0.1", port)) break; }
-                catch (SocketException) when (i < 300) { Thread.Sleep(200); }
+                catch (SocketException) when (i < 300 && !sunucu.HasExited) { Thread.Sleep(200); }
             }
             string cs = $"Data Source=127.0.0.1,{port};Initial Catalog=DEPO_ERP;User ID=sa;Password=test";
             Basic.PcPosLocalConnectionString = cs.Replace("DEPO_ERP", "POS_LOCAL");
