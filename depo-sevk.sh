@@ -15,4 +15,5 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/$port) 2>/dev/null; then
 fi
 cp stubs/P_POS.exe.config src/bin/Debug/net48/
 cd src/bin/Debug/net48
+mkdir -p 'D:'  # ReportExport writes D:\fastExport<ID>.frx; under Mono that is this folder's D: folder
 MONO_IOMAP=all exec mono DepoSevk.exe "$@"
