@@ -27,7 +27,7 @@ namespace DepoSevk
             }
             catch (Exception ex)
             {
-                commander.WriteLog(LogLevel.Error, "ConnectionTest", ex);
+                Logla("ConnectionTest", ex);
                 return false;
             }
         }

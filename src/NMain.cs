@@ -87,8 +87,9 @@ namespace DepoSevk
             foreach (DataGridViewColumn col in grdSevk.Columns)
                 col.ReadOnly = col.Name != "MIKTAR";
 
+            List<StokSablon> ozelKodlar = Basic.OzelStokOzelKodSablon(1);
             List<StokSablon> sablonlar = new List<StokSablon>(Basic.Sablonlar);
-            sablonlar.AddRange(Basic.OzelStokOzelKodSablon(1));
+            sablonlar.AddRange(ozelKodlar);
             cmbSablon.DataSource = sablonlar;
 
             DataTable turler = new DataTable();
@@ -98,7 +99,7 @@ namespace DepoSevk
             foreach (DataRow row in Basic.tbLokasyonTuru.Rows)
                 turler.Rows.Add(Convert.ToInt64(row["ID"]), row["AD"].ToString());
             cmbLokasyonTuru.DataSource = turler;
-            cmbOzelKod.DataSource = Basic.OzelStokOzelKodSablon(1);
+            cmbOzelKod.DataSource = ozelKodlar;
             txtBarkod.Select();
         }
 
