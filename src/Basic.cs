@@ -386,6 +386,7 @@ FROM
 	INNER JOIN STOK_BARKOD B ON B.STOK_STOK_BIRIM=SSB.ID
 	WHERE STOK.ID IN (SELECT STOK FROM STOK_ALTERNATIF_STOK) 
 			AND (@VARSAYILAN_BIRIM=0 OR SSB.VARSAYILAN=@VARSAYILAN_BIRIM)
+			AND ISNULL(SSB.KT_SEVKIYATTA_GELMESIN,0)=0
 
 	UNION ALL
 
@@ -586,6 +587,8 @@ END
                 // Counts successful saves. Each new Sevk receives the current count, so later
                 // documents of the same run get a higher number.
                 int belgenoInt = 0;
+                if (rFisIds.Length > 0 && !rFisIds.EndsWith(","))
+                    rFisIds += ",";
 
                 foreach (DataGridViewColumn col in GRDSevkiyat.Columns)
                 {

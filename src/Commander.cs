@@ -35,7 +35,7 @@ namespace DepoSevk
         /// <param name="ex"></param>
         public void WriteLog(LogLevel loglevel, string Message, Exception ex)
         {
-            logger.Log(loglevel, ex);
+            logger.Log(loglevel, ex, Message);
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace DepoSevk
         {
             // An argument whose static type is SqlException binds here rather than to the
             // Exception overload, being the more specific match.
-            logger.Log(loglevel, ex);
+            logger.Log(loglevel, ex, Message);
         }
     }
 }

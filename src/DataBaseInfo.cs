@@ -22,8 +22,7 @@ namespace DepoSevk
         public string catalogName;
         public string connectionString;
         /// <summary>
-        /// Parsing only ever sets this to true, so a true value survives a later parse of a string
-        /// that lacks the key.
+        /// Each parse sets this anew: true only when the string holds Integrated Security=True.
         /// </summary>
         public bool IntegradntegratedSecurity;
 
@@ -50,14 +49,15 @@ namespace DepoSevk
             this.name = text;
             if (connectionString != null)
             {
-                // Each ';' segment is tested whole: one that starts with Application and ends with
-                // Name stops the search and leaves the string as given; otherwise ';Application
-                // Name=Erp12 Depo Sevk' is appended.
+                // Each ';' segment's key, the text before '=', is tested: one that starts with
+                // Application and ends with Name stops the search and leaves the string as given;
+                // otherwise ';Application Name=Erp12 Depo Sevk' is appended.
                 string[] connectionList = connectionString.Split(';');
                 bool editConnectionString = true;
                 foreach (string connect in connectionList)
                 {
-                    if (connect.StartsWith("Application") && connect.EndsWith("Name"))
+                    string anahtar = connect.Split('=')[0].Trim();
+                    if (anahtar.StartsWith("Application") && anahtar.EndsWith("Name"))
                     {
                         editConnectionString = false;
                         break;
@@ -102,7 +102,8 @@ namespace DepoSevk
 
         public void ConnectionStringParse()
         {
-            if (connectionString.Trim().Equals(string.Empty))
+            this.IntegradntegratedSecurity = false;
+            if (connectionString == null || connectionString.Trim().Equals(string.Empty))
             {
                 this.hostName = "";
                 this.userId = "";
@@ -126,9 +127,9 @@ namespace DepoSevk
                     foreach (var item in parse)
                     {
                         // Keys match by substring on the upper-cased segment, and the value is the
-                        // text after the first '=': 'Data Source=srv01' gives hostName 'srv01' and
-                        // 'Initial Catalog=Depo' gives catalogName 'Depo'. Spaces around '=' stay
-                        // in the value.
+                        // text after the first '=' (all of it for the password, which may hold '='):
+                        // 'Data Source=srv01' gives hostName 'srv01' and 'Initial Catalog=Depo'
+                        // gives catalogName 'Depo'. Spaces around '=' stay in the value.
                         if (item.ToUpper(cultureInfo).Contains("DATA SOURCE"))
                         {
                             var parseConfig = item.Split('=');
@@ -164,7 +165,7 @@ namespace DepoSevk
 
                         if (item.ToUpper(cultureInfo).Contains("PASSWORD"))
                         {
-                            var parseConfig = item.Split('=');
+                            var parseConfig = item.Split(new char[] { '=' }, 2);
                             if (parseConfig.Length != 0)
                             {
                                 this.password = (string)parseConfig[1];

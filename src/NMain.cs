@@ -365,6 +365,8 @@ namespace DepoSevk
             grdToplu.EndEdit();
             string fisIds = string.Empty;
             Basic.SevkiyatKaydet(ref grdToplu, ref tbSevkDurum, ref fisIds);
+            // The bulk slips write and delete the same lastDocument.Json; it gets this list back.
+            sevk.TableSave();
             if (fisIds.Length > 0)
             {
                 MessageBox.Show("Kaydedilen belgeler: " + fisIds, TasarimToplu);

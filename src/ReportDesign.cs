@@ -21,8 +21,8 @@ namespace DepoSevk
         private PrinterSettings printerSetting = new PrinterSettings();
 
         /// <summary>
-        /// Becomes true just before a print is sent and is never reset in this class, so after any
-        /// Yazdir call it stays true for the rest of the object's life.
+        /// Becomes true once a print has been sent and is never reset in this class, so after a
+        /// Yazdir call that printed it stays true for the rest of the object's life.
         /// </summary>
         public bool Printed = false;
 
@@ -35,7 +35,8 @@ namespace DepoSevk
             {
                 foreach (string printer in PrinterSettings.InstalledPrinters)
                 {
-                    return printer.ToString().ToUpper() == name.ToUpper();
+                    if (printer.ToString().ToUpper() == name.ToUpper())
+                        return true;
                 }
 
                 return false;
@@ -133,18 +134,19 @@ namespace DepoSevk
                 try
                 {
                     // Loading, preparing and output share one try, so any failure leaves nothing
-                    // shown, and Printed stays false if the failure comes before it is set.
+                    // shown but its message, and Printed stays false.
                     rpt.LoadFromString(report);
                     rpt.Prepare();
                     if (action == Action.Onizleme) rpt.Show();
                     if (action == Action.Yazdir)
                     {
-                        Printed = true;
                         rpt.Print();
+                        Printed = true;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message.ToString());
                 }
             }
         }
@@ -234,12 +236,13 @@ namespace DepoSevk
                     if (action == Action.Onizleme) rpt.Show();
                     if (action == Action.Yazdir)
                     {
-                        Printed = true;
                         rpt.Print();
+                        Printed = true;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show(ex.Message.ToString());
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace DepoSevk
             tbSevk.Columns.Add(new DataColumn("SSB", System.Type.GetType("System.Int64")));
         }
 
-        private void TableSave()
+        internal void TableSave()
         {
             string json = JsonConvert.SerializeObject(tbSevk);
             File.WriteAllText(Basic.sevkiyatBelge, json.ToString());
@@ -215,7 +215,7 @@ WHERE STOK.KOD='{stokId.Replace("'", "''")}'";
 
         public void PosFisYukle(long posGeciciId)
         {
-            string detaySql = @"SELECT D.ID,D.BARKOD,D.MIKTAR,D.STOK_BIRIM,STOK.AD,B.AD AS BIRIM, D.STOK,D.CARPAN FROM POS_GECICI_DETAY_IPTAL AS D INNER JOIN POS_GECICI_IPTAL AS I ON I.ID=D.POS_GECICI_IPTAL INNER JOIN STOK ON STOK.ID=D.STOK INNER JOIN STOK_BIRIM B ON B.ID=D.STOK_BIRIM WHERE I.SATIR_MI=0 AND I.POS_GECICI=" + Basic.PosGeciciId.ToString();
+            string detaySql = @"SELECT D.ID,D.BARKOD,D.MIKTAR,D.STOK_BIRIM,STOK.AD,B.AD AS BIRIM, D.STOK,D.CARPAN FROM POS_GECICI_DETAY_IPTAL AS D INNER JOIN POS_GECICI_IPTAL AS I ON I.ID=D.POS_GECICI_IPTAL INNER JOIN STOK ON STOK.ID=D.STOK INNER JOIN STOK_BIRIM B ON B.ID=D.STOK_BIRIM WHERE I.SATIR_MI=0 AND I.POS_GECICI=" + posGeciciId.ToString();
             DataTable dt = new DataTable("BARKOD");
             DataBaseInfo dbiLocal = new DataBaseInfo("Local", Basic.PcPosLocalConnectionString);
             Program.DL.TableFill(ref dt, detaySql,dbiLocal);
@@ -293,7 +293,7 @@ WHERE STOK.KOD='{stokId.Replace("'", "''")}'";
             }
             else
             {
-                File.Delete(Basic.sevkiyatBelge);
+                TableSave();
                 return false;
             }
            
@@ -351,7 +351,8 @@ WHERE B.BARKOD IN ('{string.Join("','", barkodlar)}');
                 string miktarTxt = miktar.ToString("#0.#0").Replace(",", ".");
                 long fisDetayId = Program.DL.GetSequences("FIS_DETAY", Program.DBI);
 
-                DataRow drr = dt.Select("BARKOD='" + barkod.Replace("'", "''") + "' OR KOLI_BARKODU='"+ barkod.Replace("'", "''") + "'").FirstOrDefault();
+                DataRow drr = barkod == "" ? null : dt.Select("BARKOD='" + barkod.Replace("'", "''") + "' OR KOLI_BARKODU='"+ barkod.Replace("'", "''") + "'").FirstOrDefault();
+                if (drr == null) continue;
                 string carpanTxt = Convert.ToDecimal(drr["CARPAN"]).ToString("#0.#000").Replace(",", ".");
                 string stokAlisTxt = Convert.ToDecimal(drr["SON_ALIS_FIYAT"]).ToString("#0.#0").Replace(",", ".");
                 string stokFiyatTxt = Convert.ToDecimal(drr["FIYAT"]).ToString("#0.#0").Replace(",", ".");
@@ -367,9 +368,12 @@ WHERE B.BARKOD IN ('{string.Join("','", barkodlar)}');
 ,0,0,0,{miktarTxt})";
 
                 sqlKalemleri.Add(kalem);
+                seqList.Add(new seqRec() { Id = fisDetayId, table = "FIS_DETAY" });
                 TalepLinkEkle(fisId, ref talepKmt, item, fisDetayId, miktar, karsiLokasyon);
             }
 
+
+            if (sqlKalemleri.Count == 0) return false;
 
             string detayKmt = "INSERT INTO FIS_DETAY (ID,FIS,LOKASYON,STOK,STOK_CINSI,STOK_BIRIM,BARKOD,KOLI_BARKODU,DOVIZ_AD,CARPAN,KAB,MIKTAR_FIS,MIKTAR_BEDELSIZ,MIKTAR_GIRIS,MIKTAR_CIKIS,ANLASMA_FIYAT,FIYAT,DAHIL_FIYAT,TUTAR,DAHIL_TUTAR,ISKONTO,ISKONTO_HESAP,OTV_ORAN,OTV_TUTAR,KDV_TOPTAN,TEVKIF,KUR,PUAN,FIYAT_FARKI,SERINO_ZORUNLU,FK_PERSONEL,SATIR,YEREL_KARSI_FIYAT,BELGE_TARIHINDEKI_SON_ALIS_FIYATI,HK_MIKTAR_FIS,FATRALANDIRILMIS_IRSALIYEMI,URETILENMI,FK_VERGI_MUAFIYET_KODU,TOPLAM_SATIR_ISKONTOSU,TOPLAM_FIS_ISKONTOSU,TOPLAM_OTV,TOPLAM_KDV_MATRAHI,TOPLAM_KDV,TOPLAM_TEVKIF,HESAPLANAN_FIYAT,PRIM,FIS_DETAY_SATIR_TURU,LISTE_FIYATI,RECETE_MALIYET_ORANI,RECETE,PARTINO,PARTINO_ZORUNLU,YEREL_FIYAT,FIS_TARIHI,ISLENDI,ACIKLAMA,KOD,JOKER,BAGLI_SATIR,FIS_TURU,MASA,AMBALAJ_BIRIM,AMBALAJ_MIKTAR,AMBALAJ_CARPAN,GTIPNO,POS_PROMASYON,POS_PROMASYON_TOPLAM,FK_STOK_TEVKIF_LESTE,LOKASYON_MALIYETI,MALIYET_ELLE_GIRILDI,ALT_BIRIM_MIKTARI) VALUES ";
             detayKmt += string.Join(", ", sqlKalemleri);
@@ -385,6 +389,8 @@ WHERE B.BARKOD IN ('{string.Join("','", barkodlar)}');
                     Program.DL.ExeCute(rec.GetInsert(), Program.DBI);
                 }
 
+                tbSevk.Rows.Clear();
+                File.Delete(Basic.sevkiyatBelge);
                 lastRecId = fisId;
                 return true;
             }
@@ -644,6 +650,7 @@ WHERE B.BARKOD='{barkod}'";
                     decimal mkt = miktar;
                     foreach (DataRow t in dr)
                     {
+                        if (mkt <= 0) break;
                         long lokTalepId = Convert.ToInt64(t["LOKASYONTALEP"]);
                         long lokTalepDetayId = Convert.ToInt64(t["ID"]);
                         decimal kalan = Convert.ToDecimal(t["KALAN"]);
@@ -689,6 +696,7 @@ WHERE B.BARKOD='{barkod}'";
                     decimal mkt = miktar;
                     foreach (DataRow t in dr)
                     {
+                        if (mkt <= 0) break;
                         long lokTalepId = Convert.ToInt64(t["LOKASYONTALEP"]);
                         long lokTalepDetayId = Convert.ToInt64(t["ID"]);
                         decimal kalan = Convert.ToDecimal(t["KALAN"]);

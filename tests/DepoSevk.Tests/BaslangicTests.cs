@@ -26,5 +26,22 @@ namespace DepoSevk.Tests
             Assert.Equal(new long[] { 1, 2 }, sabah.Stoklar.Select(s => s.Stok));
             Assert.Equal("8690000000048", Basic.Sablonlar.Single(s => s.SablonAd == "Akşam").Stoklar.Single().Barkod);
         }
+
+        [Fact]
+        public void Sevkiyatta_gelmesin_birimi_virman_listesine_girmez()
+        {
+            // Kola (stock 2) is a main stock with Gazoz (stock 4) as its alternate.
+            Assert.True(Program.DL.ExeCute("UPDATE STOK_STOK_BIRIM SET KT_SEVKIYATTA_GELMESIN=1 WHERE ID=3", Program.DBI));
+            try
+            {
+                string[] barkodlar = Sorgu("EXEC POS_ALTERNATIF_STOK_VIRMAN @LOKASYON=1").Select().Select(r => r["BARKOD"].ToString()).ToArray();
+                Assert.Contains("8690000000055", barkodlar);
+                Assert.DoesNotContain("8690000000031", barkodlar);
+            }
+            finally
+            {
+                Program.DL.ExeCute("UPDATE STOK_STOK_BIRIM SET KT_SEVKIYATTA_GELMESIN=NULL WHERE ID=3", Program.DBI);
+            }
+        }
     }
 }

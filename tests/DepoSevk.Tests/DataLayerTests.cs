@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Data;
+using System.IO;
 using Xunit;
 using static DepoSevk.Tests.SunucuFixture;
 
@@ -24,6 +26,20 @@ namespace DepoSevk.Tests
             Assert.Equal(-7, Program.DL.GetInt64("SELECT ID FROM LOKASYON WHERE ID=-99", -7, Program.DBI));
             Assert.Equal(-7, Program.DL.GetInt64("SELECT ID FROM OLMAYAN_TABLO", -7, Program.DBI));
             Assert.Equal("yok", Program.DL.GetString("SELECT AD FROM LOKASYON WHERE ID=-99", "yok", Program.DBI));
+            Assert.False(Program.DL.ConnectionTest(new DataBaseInfo("SERVER", null)));
+        }
+
+        [Fact]
+        public void Veri_hatasi_komutuyla_birlikte_loglanir()
+        {
+            string sql = "SELECT ID FROM OLMAYAN_TABLO WHERE KOD='" + Guid.NewGuid().ToString("N") + "'";
+            Program.DL.GetInt64(sql, 0, Program.DBI);
+            NLog.LogManager.Flush();
+            string log = string.Empty;
+            foreach (string dosya in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs")))
+                using (StreamReader okuyucu = new StreamReader(new FileStream(dosya, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                    log += okuyucu.ReadToEnd();
+            Assert.Contains(sql, log);
         }
 
         [Fact]

@@ -107,15 +107,24 @@ namespace DepoSevk.Tests
             su["2"] = 3m;
             su["3"] = 2m;
             tb.Select("STOK=2")[0]["3"] = 1m;
+            // A line with no barcode is left out of its slip.
+            DataRow barkodsuz = tb.Rows.Add(tb.Select("STOK=2")[0].ItemArray);
+            barkodsuz["BARKOD"] = DBNull.Value;
             DataTable talep = YeniSevk().tbSevkTalep;
-            string fisIds = string.Empty;
+            // The caller's earlier IDs stay, comma-separated from the new ones.
+            string fisIds = "500";
             Basic.SevkiyatKaydet(ref grd, ref talep, ref fisIds);
 
             long[] fisler = fisIds.Split(',').Select(long.Parse).ToArray();
-            Assert.Equal(2, fisler.Length);
+            Assert.Equal(3, fisler.Length);
+            fisler = fisler.Skip(1).ToArray();
             Assert.Equal(new long[] { 2, 3 }, fisler.Select(f => Sayi("SELECT KARSI_LOKASYON FROM FIS WHERE FIS_TURU=13 AND ID=" + f)));
             Assert.Equal(new long[] { 1, 2 }, fisler.Select(f => Sayi("SELECT COUNT(*) FROM FIS_DETAY WHERE FIS=" + f)));
             Assert.All(fisler, f => Assert.Equal(1, Sayi("SELECT COUNT(*) FROM SEQUNCES WHERE TABLO='FIS' AND ID=" + f)));
+            Assert.All(fisler, f => Assert.Equal(Sayi("SELECT COUNT(*) FROM FIS_DETAY WHERE FIS=" + f), Sayi("SELECT COUNT(*) FROM SEQUNCES S INNER JOIN FIS_DETAY D ON D.ID=S.ID WHERE S.TABLO='FIS_DETAY' AND D.FIS=" + f)));
+            // The water sent to location 2 is linked to its open request; the saved lines are not
+            // left in lastDocument.Json to come back into the main list.
+            Assert.False(File.Exists(Basic.sevkiyatBelge));
             Assert.Empty(tb.Rows);
         }
     }
