@@ -22,7 +22,8 @@ namespace DepoSevk
         public string catalogName;
         public string connectionString;
         /// <summary>
-        /// Each parse sets this anew: true only when the string holds Integrated Security=True.
+        /// Parsing only ever sets this to true, so a true value survives a later parse of a string
+        /// that lacks the key.
         /// </summary>
         public bool IntegradntegratedSecurity;
 
@@ -102,7 +103,6 @@ namespace DepoSevk
 
         public void ConnectionStringParse()
         {
-            this.IntegradntegratedSecurity = false;
             if (connectionString == null || connectionString.Trim().Equals(string.Empty))
             {
                 this.hostName = "";
@@ -127,9 +127,9 @@ namespace DepoSevk
                     foreach (var item in parse)
                     {
                         // Keys match by substring on the upper-cased segment, and the value is the
-                        // text after the first '=' (all of it for the password, which may hold '='):
-                        // 'Data Source=srv01' gives hostName 'srv01' and 'Initial Catalog=Depo'
-                        // gives catalogName 'Depo'. Spaces around '=' stay in the value.
+                        // text after the first '=': 'Data Source=srv01' gives hostName 'srv01' and
+                        // 'Initial Catalog=Depo' gives catalogName 'Depo'. Spaces around '=' stay
+                        // in the value.
                         if (item.ToUpper(cultureInfo).Contains("DATA SOURCE"))
                         {
                             var parseConfig = item.Split('=');
@@ -165,7 +165,7 @@ namespace DepoSevk
 
                         if (item.ToUpper(cultureInfo).Contains("PASSWORD"))
                         {
-                            var parseConfig = item.Split(new char[] { '=' }, 2);
+                            var parseConfig = item.Split('=');
                             if (parseConfig.Length != 0)
                             {
                                 this.password = (string)parseConfig[1];
