@@ -25,7 +25,7 @@ namespace DepoSevk
         /// Parsing only ever sets this to true, so a true value survives a later parse of a string
         /// that lacks the key.
         /// </summary>
-        public bool IntegradntegratedSecurity;
+        public bool IntegratedSecurity;
 
         /// <summary>
         /// Upper-casing uses this fixed culture, so 'i' becomes 'I' on any machine culture and keys
@@ -33,21 +33,21 @@ namespace DepoSevk
         /// </summary>
         private CultureInfo cultureInfo = new CultureInfo("EN");
 
-        public DataBaseInfo(string text, string hostName, string userId, string password, string catalogName)
+        public DataBaseInfo(string name, string hostName, string userId, string password, string catalogName)
         {
-            this.name = text;
+            this.name = name;
             this.hostName = hostName;
             this.userId = userId;
             this.password = password;
             this.catalogName = catalogName;
-            // IntegradntegratedSecurity is still at its default false when this runs, so the built
+            // IntegratedSecurity is still at its default false when this runs, so the built
             // string uses the given user ID and password.
             this.connectionString = this.ConnectionStringBuild();
         }
 
-        public DataBaseInfo(string text, string connectionString)
+        public DataBaseInfo(string name, string connectionString)
         {
-            this.name = text;
+            this.name = name;
             if (connectionString != null)
             {
                 // Each ';' segment's key, the text before '=', is tested: one that starts with
@@ -85,12 +85,12 @@ namespace DepoSevk
                 UserID = this.userId,
                 Password = this.password,
                 InitialCatalog = this.catalogName,
-                IntegratedSecurity = this.IntegradntegratedSecurity,
+                IntegratedSecurity = this.IntegratedSecurity,
                 MultipleActiveResultSets =false,
                 ApplicationName = "Erp12 Depo Sevk",
 
             };
-            return b.ConnectionString.ToString();
+            return b.ConnectionString;
         }
 
         public void ConnectionStringChange(string connectionString)
@@ -135,7 +135,7 @@ namespace DepoSevk
                             var parseConfig = item.Split('=');
                             if (parseConfig.Length != 0)
                             {
-                                this.hostName = (string)parseConfig[1];
+                                this.hostName = parseConfig[1];
                             }
                         }
                         if (item.ToUpper(cultureInfo).Contains("INITIAL CATALOG"))
@@ -143,7 +143,7 @@ namespace DepoSevk
                             var parseConfig = item.Split('=');
                             if (parseConfig.Length != 0)
                             {
-                                this.catalogName = (string)parseConfig[1];
+                                this.catalogName = parseConfig[1];
                             }
                         }
                         if (item.ToUpper(cultureInfo).Contains("INTEGRATED SECURITY"))
@@ -151,7 +151,7 @@ namespace DepoSevk
                             var parseConfig = item.Split('=');
                             if (parseConfig.Length > 1 && parseConfig[1].Trim().ToUpper(cultureInfo).Equals("TRUE"))
                             {
-                                this.IntegradntegratedSecurity = true;
+                                this.IntegratedSecurity = true;
                             }
                         }
                         if (item.ToUpper(cultureInfo).Contains("USER ID"))
@@ -159,7 +159,7 @@ namespace DepoSevk
                             var parseConfig = item.Split('=');
                             if (parseConfig.Length != 0)
                             {
-                                this.userId = (string)parseConfig[1];
+                                this.userId = parseConfig[1];
                             }
                         }
 
@@ -168,7 +168,7 @@ namespace DepoSevk
                             var parseConfig = item.Split('=');
                             if (parseConfig.Length != 0)
                             {
-                                this.password = (string)parseConfig[1];
+                                this.password = parseConfig[1];
                             }
                         }
 
