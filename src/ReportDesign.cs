@@ -35,7 +35,7 @@ namespace DepoSevk
             {
                 foreach (string printer in PrinterSettings.InstalledPrinters)
                 {
-                    if (printer.ToString().ToUpper() == name.ToUpper())
+                    if (printer.ToUpper() == name.ToUpper())
                         return true;
                 }
 
@@ -48,7 +48,7 @@ namespace DepoSevk
 
         }
 
-        public void ReportShow(string desingName, DataSet dset, Action action)
+        public void ReportShow(string designName, DataSet dset, Action action)
         {
             string report = string.Empty;
             Report rpt = new Report();
@@ -56,7 +56,7 @@ namespace DepoSevk
             // Looks up the lowest ID for this design name among rows with RAPOR_ID 0, with single
             // quotes in the name doubled. Any result of zero or less is treated as no existing
             // row.
-            long id = Program.DL.GetInt64("SELECT TOP 1 ID FROM RAPOR_BELGE WHERE RAPOR_ID=0 AND DIZAYN_AD='" + desingName.Replace("'", "''") + "' ORDER BY ID", -1, Program.DBI);
+            long id = Program.DL.GetInt64("SELECT TOP 1 ID FROM RAPOR_BELGE WHERE RAPOR_ID=0 AND DIZAYN_AD='" + designName.Replace("'", "''") + "' ORDER BY ID", -1, Program.DBI);
             if (id > 0)
                 report = Program.DL.GetStringReader("SELECT * FROM RAPOR_BELGE WHERE ID=" + id.ToString(), Program.DBI)["DOSYA"].ToString();
             else
@@ -66,7 +66,7 @@ namespace DepoSevk
                 // this same row.
                 id = Program.DL.GetSequences("RAPOR_BELGE", Program.DBI);
                 string insert_query = "INSERT INTO RAPOR_BELGE (ID,RAPOR_ID,FORM,RAPOR,VARSAYILANMI,LOKASYON,DIZAYN_AD,DOSYA) VALUES ";
-                insert_query += "(" + id.ToString() + ",0,'DepoSevkToplu',0,0,0,'" + desingName.Replace("'", "''") + "',null)";
+                insert_query += "(" + id.ToString() + ",0,'DepoSevkToplu',0,0,0,'" + designName.Replace("'", "''") + "',null)";
                 Program.DL.ExeCute(insert_query, Program.DBI);
             }
             if (dset.Tables.Count > 0)
@@ -118,12 +118,12 @@ namespace DepoSevk
                 designerForm.Dispose();
                 // The layout is read from rpt after the dialog closes, so edits made in the
                 // designer are captured even though the form has already been disposed.
-                string reportdessign = rpt.SaveToStringBase64();
-                if (reportdessign != "")
+                string reportDesign = rpt.SaveToStringBase64();
+                if (reportDesign != "")
                     if (MessageBox.Show("Yapılan değişiklik kaydedilsin mi?", "UYARI", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button2) == System.Windows.Forms.DialogResult.Yes)
                     {
                         List<DataBaseParametre> DataBaseParameters = new List<DataBaseParametre>(); 
-                        DataBaseParameters.Add(new DataBaseParametre("@DOSYA", "ntext", reportdessign));
+                        DataBaseParameters.Add(new DataBaseParametre("@DOSYA", "ntext", reportDesign));
                         // The layout text goes in through the @DOSYA parameter typed ntext, while
                         // the numeric id is concatenated into the statement.
                         Program.DL.ExeCute("UPDATE RAPOR_BELGE SET DOSYA=@DOSYA WHERE ID=" + id.ToString(), DataBaseParameters, Program.DBI);
@@ -146,24 +146,24 @@ namespace DepoSevk
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString());
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
 
-        public void ReportShow(string desingName, long fisid, Action action)
+        public void ReportShow(string designName, long fisid, Action action)
         {
             string report = string.Empty;
             Report rpt = new Report();
 
-            long id = Program.DL.GetInt64("SELECT TOP 1 ID FROM RAPOR_BELGE WHERE RAPOR_ID=0 AND DIZAYN_AD='" + desingName.Replace("'", "''") + "' ORDER BY ID", -1, Program.DBI);
+            long id = Program.DL.GetInt64("SELECT TOP 1 ID FROM RAPOR_BELGE WHERE RAPOR_ID=0 AND DIZAYN_AD='" + designName.Replace("'", "''") + "' ORDER BY ID", -1, Program.DBI);
             if (id > 0)
                 report = Program.DL.GetStringReader("SELECT * FROM RAPOR_BELGE WHERE ID=" + id.ToString(), Program.DBI)["DOSYA"].ToString();
             else
             {
                 id = Program.DL.GetSequences("RAPOR_BELGE", Program.DBI);
                 string insert_query = "INSERT INTO RAPOR_BELGE (ID,RAPOR_ID,FORM,RAPOR,VARSAYILANMI,LOKASYON,DIZAYN_AD,DOSYA) VALUES ";
-                insert_query += "(" + id.ToString() + ",0,'DepoSevkToplu',0,0,0,'" + desingName.Replace("'", "''") + "',null)";
+                insert_query += "(" + id.ToString() + ",0,'DepoSevkToplu',0,0,0,'" + designName.Replace("'", "''") + "',null)";
                 Program.DL.ExeCute(insert_query, Program.DBI);
             }
 
@@ -210,12 +210,12 @@ namespace DepoSevk
                 designerForm.Designer.Report = rpt;
                 designerForm.ShowDialog();
                 designerForm.Dispose();
-                string reportdessign = rpt.SaveToStringBase64();
-                if (reportdessign != "")
+                string reportDesign = rpt.SaveToStringBase64();
+                if (reportDesign != "")
                     if (MessageBox.Show("Yapılan değişiklik kaydedilsin mi?", "UYARI", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button2) == System.Windows.Forms.DialogResult.Yes)
                     {
                         List<DataBaseParametre> DataBaseParameters = new List<DataBaseParametre>();
-                        DataBaseParameters.Add(new DataBaseParametre("@DOSYA", "ntext", reportdessign));
+                        DataBaseParameters.Add(new DataBaseParametre("@DOSYA", "ntext", reportDesign));
                         Program.DL.ExeCute("UPDATE RAPOR_BELGE SET DOSYA=@DOSYA WHERE ID=" + id.ToString(), DataBaseParameters, Program.DBI);
                     }
             }
@@ -242,7 +242,7 @@ namespace DepoSevk
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString());
+                    MessageBox.Show(ex.Message);
                 }
             }
         }
@@ -267,7 +267,7 @@ namespace DepoSevk
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
     }
