@@ -41,7 +41,7 @@ namespace DepoSevk
         internal void TableSave()
         {
             string json = JsonConvert.SerializeObject(tbSevk);
-            File.WriteAllText(Basic.sevkiyatBelge, json.ToString());
+            File.WriteAllText(Basic.sevkiyatBelge, json);
 
         }
 
@@ -54,10 +54,9 @@ namespace DepoSevk
                return StokBul(barkod.Replace("---", ""));                
             }
 
-            else if (barkod.StartsWith("##") && long.TryParse(barkod.Replace("##", "").Trim(), out long stokCode))
+            else if (barkod.StartsWith("##") && long.TryParse(barkod.Replace("##", "").Trim(), out long stokId))
             {
-                long sk = Convert.ToInt64(barkod.Replace("##", ""));
-                return StokBul(sk);               
+                return StokBul(stokId);               
             }
 
             else if (barkod == "")
@@ -69,7 +68,7 @@ namespace DepoSevk
             string barkodStr = barkod;
             if (barkod.Contains("*") && barkod.IndexOf('*') > 0)
             {
-                decimal.TryParse(barkod.Split('*')[0].ToString(), out carpan);
+                decimal.TryParse(barkod.Split('*')[0], out carpan);
                 barkodStr = barkod.Split('*')[1];
             }
 
@@ -182,7 +181,7 @@ WHERE STOK.ID={stokId}";
             return false;
         }
 
-        public bool StokBul(string stokId)
+        public bool StokBul(string stokKod)
         {
 
             string detayKmt = $@"SELECT TOP 1 STOK_STOK_BIRIM.STOK,STOK.KOD,STOK.AD+CASE WHEN ISNULL(STOK_STOK_BIRIM.SIPARIS_CARPANI,0)=0 THEN '' ELSE ' ['+REPLACE(format(STOK_STOK_BIRIM.SIPARIS_CARPANI,'#,#0.000','tr-tr'),',000','')+']' END AS AD,STOK_STOK_BIRIM.STOK_BIRIM,STOK_STOK_BIRIM.CARPAN,STOK_BIRIM.AD BIRIM
@@ -191,7 +190,7 @@ FROM STOK
 INNER JOIN STOK_STOK_BIRIM ON STOK_STOK_BIRIM.STOK=STOK.ID
 INNER JOIN STOK_BIRIM ON STOK_BIRIM.ID=STOK_STOK_BIRIM.STOK_BIRIM
 LEFT JOIN STOK_BARKOD ON STOK_BARKOD.STOK_STOK_BIRIM=STOK_STOK_BIRIM.ID
-WHERE STOK.KOD='{stokId.Replace("'", "''")}'";
+WHERE STOK.KOD='{stokKod.Replace("'", "''")}'";
 
             DataTable dtBarkod = new DataTable("BARKOD");
             Program.DL.TableFill(ref dtBarkod, detayKmt, Program.DBI);
@@ -378,7 +377,7 @@ WHERE B.BARKOD IN ('{string.Join("','", barkodlar)}');
             string detayKmt = "INSERT INTO FIS_DETAY (ID,FIS,LOKASYON,STOK,STOK_CINSI,STOK_BIRIM,BARKOD,KOLI_BARKODU,DOVIZ_AD,CARPAN,KAB,MIKTAR_FIS,MIKTAR_BEDELSIZ,MIKTAR_GIRIS,MIKTAR_CIKIS,ANLASMA_FIYAT,FIYAT,DAHIL_FIYAT,TUTAR,DAHIL_TUTAR,ISKONTO,ISKONTO_HESAP,OTV_ORAN,OTV_TUTAR,KDV_TOPTAN,TEVKIF,KUR,PUAN,FIYAT_FARKI,SERINO_ZORUNLU,FK_PERSONEL,SATIR,YEREL_KARSI_FIYAT,BELGE_TARIHINDEKI_SON_ALIS_FIYATI,HK_MIKTAR_FIS,FATRALANDIRILMIS_IRSALIYEMI,URETILENMI,FK_VERGI_MUAFIYET_KODU,TOPLAM_SATIR_ISKONTOSU,TOPLAM_FIS_ISKONTOSU,TOPLAM_OTV,TOPLAM_KDV_MATRAHI,TOPLAM_KDV,TOPLAM_TEVKIF,HESAPLANAN_FIYAT,PRIM,FIS_DETAY_SATIR_TURU,LISTE_FIYATI,RECETE_MALIYET_ORANI,RECETE,PARTINO,PARTINO_ZORUNLU,YEREL_FIYAT,FIS_TARIHI,ISLENDI,ACIKLAMA,KOD,JOKER,BAGLI_SATIR,FIS_TURU,MASA,AMBALAJ_BIRIM,AMBALAJ_MIKTAR,AMBALAJ_CARPAN,GTIPNO,POS_PROMASYON,POS_PROMASYON_TOPLAM,FK_STOK_TEVKIF_LESTE,LOKASYON_MALIYETI,MALIYET_ELLE_GIRILDI,ALT_BIRIM_MIKTARI) VALUES ";
             detayKmt += string.Join(", ", sqlKalemleri);
             sqlKomutlari.Add(detayKmt);
-            sqlKomutlari.AddRange(talepKmt.ToArray());
+            sqlKomutlari.AddRange(talepKmt);
 
             File.WriteAllText("TCommandText.txt",string.Join("\r\n", sqlKomutlari));
 
@@ -742,10 +741,10 @@ WHERE B.BARKOD='{barkod}'";
             return false;
         }
 
-        public void SatirSil(long value)
+        public void SatirSil(long id)
         {
 
-            DataRow[] dr = tbSevk.Select("ID=" + value.ToString());
+            DataRow[] dr = tbSevk.Select("ID=" + id.ToString());
             if (dr.Length > 0)
                 tbSevk.Rows.Remove(dr[0]);
 
