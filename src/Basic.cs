@@ -144,14 +144,14 @@ namespace DepoSevk
                         if (node != null && node.Attributes != null && node.Attributes.Count > 0)
                         {
                             if (node.Attributes["key"].Value.ToUpper() == "ESZAMANLAMA")
-                                EsZamanlama = node.Attributes["value"].Value.ToString().ToUpper().Equals("EVET");
+                                EsZamanlama = node.Attributes["value"].Value.ToUpper().Equals("EVET");
                             if (node.Attributes["key"].Value.ToUpper() == "LOKASYON")
                             {
                                 // long.TryParse writes 0 into LokasyonId when the text is not a
                                 // number, so the -1 set here only remains if the value is
                                 // literally -1.
                                 LokasyonId = -1;
-                                long.TryParse(node.Attributes["value"].Value.ToString(), out LokasyonId);
+                                long.TryParse(node.Attributes["value"].Value, out LokasyonId);
                             }
                         }
 
@@ -162,7 +162,7 @@ namespace DepoSevk
                 }
                 catch (Exception ex)
                 {
-                    MessageBox.Show(ex.Message.ToString());
+                    MessageBox.Show(ex.Message);
                     IsReadConfig = false;
 
                 }
@@ -248,7 +248,7 @@ namespace DepoSevk
                         {
                              s = new StokSablon();
                             s.Stoklar = new List<SablonItem>();
-                            s.SablonAd = sablon["SABLON"].ToString(); ;
+                            s.SablonAd = sablon["SABLON"].ToString();
                             Sablonlar.Add(s);
                         }
                         else
@@ -281,12 +281,12 @@ namespace DepoSevk
         /// example, 3 reads STOK_OZEL_KOD_3. These templates carry Id and OzelKodSablon, but
         /// Stoklar is left unset. The list is empty when the table has no rows.
         /// </summary>
-        public static List<StokSablon> OzelStokOzelKodSablon(long ozelKod1)
+        public static List<StokSablon> OzelStokOzelKodSablon(long ozelKodSira)
         {
             List<StokSablon> list = new List<StokSablon>();
 
             DataTable tb = new DataTable();
-            Program.DL.TableFill(ref tb, "SELECT ID,AD FROM STOK_OZEL_KOD_" + ozelKod1.ToString(), Program.DBI);
+            Program.DL.TableFill(ref tb, "SELECT ID,AD FROM STOK_OZEL_KOD_" + ozelKodSira.ToString(), Program.DBI);
             if (tb != null && tb.Rows.Count>0)
             {
                 foreach (DataRow _row in tb.Rows)
@@ -598,8 +598,6 @@ END
                     if (col.Frozen == false)
                         if (long.TryParse(col.Name, out sLokasyon))
                         {
-                            long stkLok = Convert.ToInt64(col.Name);
-
                             Sevk newSevk = new Sevk();
                             newSevk.tbSevkTalep = tbSevkListe;
                             newSevk.belgenoInt = belgenoInt;
@@ -632,7 +630,7 @@ END
                             {
                                 // The column Tag, or an empty string when Tag is null, goes to the
                                 // save together with the current time and the destination ID.
-                                if (newSevk.SevkKaydetToplu(DateTime.Now, stkLok, col.Tag == null ? "" : col.Tag.ToString()))
+                                if (newSevk.SevkKaydetToplu(DateTime.Now, sLokasyon, col.Tag == null ? "" : col.Tag.ToString()))
                                 {
                                     rFisIds += newSevk.lastRecId.ToString() + ",";
                                     belgenoInt++;
