@@ -165,8 +165,7 @@ namespace DepoSevk
             DateTime tarih;
             long lokasyon;
             string plaka;
-            bool gunluk;
-            if (TarihSec(out tarih) && KarsiSec(TasarimSevk, Lokasyonlar(Program.AppAyarlar.DepolarSevkFisi), "Plaka", false, out lokasyon, out plaka, out gunluk))
+            if (TarihSec(out tarih) && KarsiSec(TasarimSevk, Lokasyonlar(Program.AppAyarlar.DepolarSevkFisi), "Plaka", false, out lokasyon, out plaka, out _))
             {
                 KayitSonuc(sevk.SevkKaydet(tarih, lokasyon, plaka), TasarimSevk);
                 SevkDurumYukle();
@@ -177,9 +176,8 @@ namespace DepoSevk
         {
             DateTime tarih;
             long lokasyon;
-            string plaka;
             bool gunluk;
-            if (TarihSec(out tarih) && KarsiSec(TasarimTalep, Lokasyonlar(Program.AppAyarlar.DepolarTalepFisi), "Bugünkü talebe ekle", true, out lokasyon, out plaka, out gunluk))
+            if (TarihSec(out tarih) && KarsiSec(TasarimTalep, Lokasyonlar(Program.AppAyarlar.DepolarTalepFisi), "Bugünkü talebe ekle", true, out lokasyon, out _, out gunluk))
                 KayitSonuc(sevk.TalepKaydet(tarih, lokasyon, gunluk), TasarimTalep);
         }
 
@@ -187,9 +185,7 @@ namespace DepoSevk
         {
             DateTime tarih;
             long personel;
-            string plaka;
-            bool gunluk;
-            if (TarihSec(out tarih) && KarsiSec(TasarimSarf, Personeller(Program.AppAyarlar.DepolarSarfFisi), null, false, out personel, out plaka, out gunluk))
+            if (TarihSec(out tarih) && KarsiSec(TasarimSarf, Personeller(Program.AppAyarlar.DepolarSarfFisi), null, false, out personel, out _, out _))
                 KayitSonuc(sevk.SarfKaydet(tarih, personel), TasarimSarf);
         }
 
@@ -197,9 +193,7 @@ namespace DepoSevk
         {
             DateTime tarih;
             long personel;
-            string plaka;
-            bool gunluk;
-            if (TarihSec(out tarih) && KarsiSec(TasarimFire, Personeller(Program.AppAyarlar.DepolarFireFisi), null, false, out personel, out plaka, out gunluk))
+            if (TarihSec(out tarih) && KarsiSec(TasarimFire, Personeller(Program.AppAyarlar.DepolarFireFisi), null, false, out personel, out _, out _))
                 KayitSonuc(sevk.FireKaydet(tarih, personel), TasarimFire);
         }
 
